@@ -1,0 +1,9 @@
+namespace RENSAREN.CLSJVM.RefResolution
+{
+	public enum CodeAssetLibraryMessageType {
+		Verbose,
+		Info,
+		Warning,
+		Error
+	}
+}

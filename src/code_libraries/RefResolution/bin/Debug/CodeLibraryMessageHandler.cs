@@ -1,0 +1,4 @@
+namespace RENSAREN.CLSJVM.RefResolution
+{
+	public delegate void CodeLibraryMessageHandler(object sender, CodeAssetsLibraryMessageEventArgs message);
+}

@@ -1,0 +1,11 @@
+using RENSAREN.CLSJVM.RefResolution;
+
+namespace RENSAREN.CLSJVM.RefResolution
+{
+	public interface IArgumentList {
+		IMethodArgument[] ArgumentArray {
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace RENSAREN.CLSJVM.RefResolution
+{
+	public interface IMethodArgument
+	{
+		IExpression Prime { get; set; }
+
+	}
+}

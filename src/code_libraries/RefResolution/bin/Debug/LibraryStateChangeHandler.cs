@@ -1,0 +1,6 @@
+namespace RENSAREN.CLSJVM.RefResolution
+{
+    public delegate void LibraryStateChangeHandler(
+        object sender,
+        LibraryStateChangeEventArgs e);
+}

@@ -1,0 +1,8 @@
+namespace RENSAREN.CLSJVM.RefResolution
+{
+	public enum MethodType {
+		Regular,
+		Constructor,
+		StaticInitializer
+	}
+}

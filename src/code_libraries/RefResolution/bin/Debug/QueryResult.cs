@@ -1,0 +1,9 @@
+namespace RENSAREN.CLSJVM.RefResolution
+{
+	public enum QueryResult
+	{
+		Success,
+		MultipleMatches,
+		NotFound
+	}
+}

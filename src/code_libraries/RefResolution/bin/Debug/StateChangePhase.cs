@@ -1,0 +1,8 @@
+namespace RENSAREN.CLSJVM.RefResolution
+{
+	public enum StateChangePhase {
+		None,
+		Before,
+		After
+	}
+}
