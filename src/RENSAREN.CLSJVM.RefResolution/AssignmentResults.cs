@@ -25,7 +25,7 @@ public class AssignmentResults
     /// <summary>
     /// Gets a value indicating whether the assignment is valid
     /// </summary>
-    public bool Valid => this.Kind != AssignmentKind.INVALID;
+    public bool Valid => this.Kind != AssignmentKind.None;
 
     /// <summary>
     /// Gets or sets the kind of assignment

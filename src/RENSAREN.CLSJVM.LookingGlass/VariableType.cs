@@ -1,0 +1,7 @@
+namespace RENSAREN.CLSJVM.LookingGlass
+{
+    public enum VariableType
+    {
+        ParameterVariable
+    }
+}
