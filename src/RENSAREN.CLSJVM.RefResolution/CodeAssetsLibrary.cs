@@ -287,7 +287,7 @@ namespace RENSAREN.CLSJVM.RefResolution
                 }
                 snipBuilder.Append(namePieceArray[i]);
             }
-            ckey.PackageName = snipBuilder.ToString();
+            ckey.PackageName = snipBuilder.Length > 0 ? snipBuilder.ToString() : null;
             snipBuilder.Clear();
 
             for (int i = specialCase; i < namePieceArray.Length; i++)
@@ -443,6 +443,7 @@ namespace RENSAREN.CLSJVM.RefResolution
             }
 
             ckey = new ClassKey();
+            ckey.NestingClass = criteria.InnerClassName != null;
             ckey.FullClassName = criteria.FullClassName;
 
             if (this.Classes.TryGetValue(ckey, out cdata))
@@ -1573,10 +1574,6 @@ namespace RENSAREN.CLSJVM.RefResolution
             string boxType = null;
             bool retval = false;
 
-            if (type.Equals("boolean"))
-            {
-                type = "bool";
-            }
             if (this.IsTranslated(type))
             {
                 boxType = this.TranslateBuiltin(type);
@@ -1650,7 +1647,7 @@ namespace RENSAREN.CLSJVM.RefResolution
             fixedCount = clueArgs.Count - 1;
             varargArg.Dimensions = varargArg.Dimensions - 1;
             partialArgs = new LookingGlass.MethodDescriptor(partial + "V").GetParameters();
-            if (partialArgs.Count > 0)
+            if (partialArgs.Count > 0 && partialArgs.Count >= fixedCount)
             {
                 for (i = 0; i < fixedCount; i++)
                 {
@@ -2057,7 +2054,10 @@ namespace RENSAREN.CLSJVM.RefResolution
                 throw new System.ArgumentNullException("criteria", "The class criteria cannot be null.");
             }
 
-            var binary = this.ClassManager.LoadClass(criteria.FullClassName, false);
+            string binaryName = criteria.InnerClassName == null
+                ? criteria.FullClassName
+                : criteria.FullClassName.Substring(0, criteria.FullClassName.LastIndexOf('.')) + "$" + criteria.InnerClassName;
+            var binary = this.ClassManager.LoadClass(binaryName, false);
             if (binary != null)
             {
                 var cdata = binary.GetClassData();

@@ -103,6 +103,7 @@ namespace RENSAREN.CLSJVM.RefResolution
         internal void RecreateLocator(string classpath)
         {
             locator = new ClassPathProcessor(classpath);
+            ccache.Clear();
         }
 
     }

@@ -101,7 +101,7 @@ namespace RENSAREN.CLSJVM.RefResolution
         {
             string result = input;
             FileSystemItem fsi = null;
-            result = input.Replace('/', '\\');
+            result = input.Replace('/', Path.DirectorySeparatorChar);
 
             fsi = new FileSystemItem(result);
             if (this.ProjectDirectory != null && (!(result.StartsWith("\\")) && !(fsi.Absolute)))

@@ -1,0 +1,34 @@
+using RENSAREN.CLSJVM.RefResolution;
+using Xunit;
+
+namespace RENSAREN.CLSJVM.Tests
+{
+    /// <summary>
+    /// Job 7: the method a call with given argument types invokes.
+    /// </summary>
+    [Collection("Java")]
+    public class MethodMatchTests(JavaFixture java)
+    {
+        [Fact]
+        public void BooleanArgumentBoxesToBoolean()
+        {
+            CodeAssetsLibrary library = java.NewLibrary();
+            InvocationAutoboxClues clues = new InvocationAutoboxClues();
+
+            MethodData any = library.FindMatchingMethod("calls.Calls", "any", new Arguments("boolean"), null, clues, null);
+
+            Assert.Equal("java.lang.Object", any.Parameters[0].TypeName);
+            Assert.Equal("java.lang.Boolean", clues.FindAutoBoxClass(0));
+        }
+
+        [Fact]
+        public void VarargsCandidateWithMoreFixedParametersThanArgumentsIsNoMatch()
+        {
+            CodeAssetsLibrary library = java.NewLibrary();
+
+            MethodData format = library.FindMatchingMethod("java.lang.String", "format", new Arguments("java.lang.String"), null, new InvocationAutoboxClues(), null);
+
+            Assert.Equal("(Ljava/lang/String;[Ljava/lang/Object;)Ljava/lang/String;", format.Descriptor);
+        }
+    }
+}
