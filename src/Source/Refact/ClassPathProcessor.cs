@@ -110,7 +110,7 @@ namespace RENSAREN.CLSJVM.RefResolution
                     testName = s.Substring(0, (s.Length - 1)) + className;
                 }
                 // if import statement ends with this file name..
-                if (s.EndsWith(className, StringComparison.Ordinal))
+                if (s.EndsWith("." + className, StringComparison.Ordinal))
                 {
                     testName = s;
                 }
