@@ -11,6 +11,21 @@ namespace RENSAREN.CLSJVM.Tests
     public class AmbiguousClassTests(JavaFixture java)
     {
         [Fact]
+        public void SimpleNameIsFoundInTheFirstCandidatePackageThatHoldsIt()
+        {
+            CodeAssetsLibrary library = java.NewLibrary();
+            List<string> packages = new List<string>() { "java.util", "shapes", "tools" };
+
+            FindResults<ClassData> circle = library.FindClass(new AmbiguousClassCriteria(packages, "Circle"));
+            Assert.Equal(QueryResult.Success, circle.Result);
+            Assert.Equal("shapes.Circle", circle.Data.FullClassName);
+
+            FindResults<ClassData> square = library.FindClass(new AmbiguousClassCriteria(packages, "Square"));
+            Assert.Equal(QueryResult.NotFound, square.Result);
+            Assert.Equal("Square", square.Data.FullClassName);
+        }
+
+        [Fact]
         public void RegisteredInnerAndAnonymousClassesAreFound()
         {
             CodeAssetsLibrary library = java.NewLibrary();

@@ -11,6 +11,20 @@ namespace RENSAREN.CLSJVM.Tests
     public class EclipseClassPathTests(JavaFixture java)
     {
         [Fact]
+        public void SavedEntriesLoadBackAndNoEntriesGiveTheCurrentFolder()
+        {
+            string file = Path.Combine(java.Root, "saved.classpath");
+            EclipseClassPathHandler handler = new EclipseClassPathHandler();
+            handler.Add(new EclipseClassPathEntry() { Kind = "lib", Path = "lib/tools.jar" });
+            handler.Save(file);
+
+            EclipseClassPathEntry entry = Assert.Single(EclipseClassPathHandler.LoadAsXML(file).Entries);
+            Assert.Equal("lib", entry.Kind);
+            Assert.Equal("lib/tools.jar", entry.Path);
+            Assert.Equal(".", new EclipseClassPathHandler().Classpath);
+        }
+
+        [Fact]
         public void EntriesUseThisPlatformsPathsAndTheirClassesAreFound()
         {
             string file = Path.Combine(java.Root, ".classpath");

@@ -10,6 +10,48 @@ namespace RENSAREN.CLSJVM.Tests
     public class MethodMatchTests(JavaFixture java)
     {
         [Fact]
+        public void CallPicksTheExactOverload()
+        {
+            CodeAssetsLibrary library = java.NewLibrary();
+            InvocationAutoboxClues clues = new InvocationAutoboxClues();
+
+            MethodData take = library.FindMatchingMethod("calls.Calls", "take", new Arguments("java.lang.String"), null, clues, null);
+
+            Assert.Equal("(Ljava/lang/String;)V", take.Descriptor);
+            Assert.False(clues.AutoBox);
+        }
+
+        [Fact]
+        public void IntArgumentPromotesToAShortParameter()
+        {
+            CodeAssetsLibrary library = java.NewLibrary();
+            InvocationAutoboxClues clues = new InvocationAutoboxClues();
+
+            MethodData small = library.FindMatchingMethod("calls.Calls", "small", new Arguments("int"), null, clues, null);
+
+            Assert.Equal("(S)V", small.Descriptor);
+            Assert.False(clues.AutoBox);
+        }
+
+        [Fact]
+        public void NullArgumentFitsOnlyAReferenceParameter()
+        {
+            CodeAssetsLibrary library = java.NewLibrary();
+
+            MethodData take = library.FindMatchingMethod("calls.Calls", "take", new Arguments("null"), null, new InvocationAutoboxClues(), null);
+
+            Assert.Equal("(Ljava/lang/String;)V", take.Descriptor);
+        }
+
+        [Fact]
+        public void ImpossibleCallThrowsNoSuchMethod()
+        {
+            CodeAssetsLibrary library = java.NewLibrary();
+
+            Assert.Throws<NoSuchMethodException>(() => library.FindMatchingMethod("calls.Calls", "take", new Arguments("boolean"), null, new InvocationAutoboxClues(), null));
+        }
+
+        [Fact]
         public void BooleanArgumentBoxesToBoolean()
         {
             CodeAssetsLibrary library = java.NewLibrary();
