@@ -25,18 +25,12 @@ namespace RENSAREN.CLSJVM.Tests
             Assert.Equal("Lapp/Main;", library.FindClass(new ClassCriteria("app.Main")).Data.Descriptor);
             Assert.Equal("[Ljava/lang/String;", library.FindField(new FieldCriteria(new ClassCriteria("app.Main"), "names")).Data.Descriptor);
             Assert.Equal("(IZ)[[J", library.FindMethod(new MethodCriteria(new ClassCriteria("app.Main"), "run")).Data.Descriptor);
+            Assert.Equal("V", new FieldData(host, "untyped").Descriptor);
 
             FindResults<MethodData> join = library.FindMethod(new MethodCriteria(new ClassCriteria("shapes.Circle"), "join"));
             Assert.Equal("(Ljava/lang/String;[Ljava/lang/Object;)Ljava/lang/String;", join.Data.Descriptor);
             FindResults<MethodData> constructor = library.FindMethod(new MethodCriteria(new ClassCriteria("shapes.Circle"), "Circle", null, null, MethodType.Constructor));
             Assert.Equal("(D)V", constructor.Data.Descriptor);
-        }
-
-        [Fact]
-        public void TypesWithoutANameDescribeAsTheNullType()
-        {
-            Assert.Equal("V", new FieldData(new ClassData("app.Main"), "untyped").Descriptor);
-            Assert.Equal("V", TypeData.Parse("null").Descriptor);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Linq;
+using RENSAREN.CLSJVM.Example;
 using RENSAREN.CLSJVM.RefResolution;
 using Xunit;
 
@@ -9,13 +11,21 @@ namespace RENSAREN.CLSJVM.Tests
     [Collection("Java")]
     public class MethodMatchTests(JavaFixture java)
     {
+        /// <summary>
+        /// A call's arguments as the example, doing the caller's part, builds them.
+        /// </summary>
+        private static IArgumentList Arguments(params string[] types)
+        {
+            return new ArgumentList(types.Select(type => new Argument(TypeData.Parse(type))).ToArray());
+        }
+
         [Fact]
         public void CallPicksTheExactOverload()
         {
             CodeAssetsLibrary library = java.NewLibrary();
             InvocationAutoboxClues clues = new InvocationAutoboxClues();
 
-            MethodData take = library.FindMatchingMethod("calls.Calls", "take", new Arguments("java.lang.String"), null, clues, null);
+            MethodData take = library.FindMatchingMethod("calls.Calls", "take", Arguments("java.lang.String"), null, clues, null);
 
             Assert.Equal("(Ljava/lang/String;)V", take.Descriptor);
             Assert.False(clues.AutoBox);
@@ -27,7 +37,7 @@ namespace RENSAREN.CLSJVM.Tests
             CodeAssetsLibrary library = java.NewLibrary();
             InvocationAutoboxClues clues = new InvocationAutoboxClues();
 
-            MethodData small = library.FindMatchingMethod("calls.Calls", "small", new Arguments("int"), null, clues, null);
+            MethodData small = library.FindMatchingMethod("calls.Calls", "small", Arguments("int"), null, clues, null);
 
             Assert.Equal("(S)V", small.Descriptor);
             Assert.False(clues.AutoBox);
@@ -38,7 +48,7 @@ namespace RENSAREN.CLSJVM.Tests
         {
             CodeAssetsLibrary library = java.NewLibrary();
 
-            MethodData take = library.FindMatchingMethod("calls.Calls", "take", new Arguments("null"), null, new InvocationAutoboxClues(), null);
+            MethodData take = library.FindMatchingMethod("calls.Calls", "take", Arguments("null"), null, new InvocationAutoboxClues(), null);
 
             Assert.Equal("(Ljava/lang/String;)V", take.Descriptor);
         }
@@ -48,7 +58,7 @@ namespace RENSAREN.CLSJVM.Tests
         {
             CodeAssetsLibrary library = java.NewLibrary();
 
-            Assert.Throws<NoSuchMethodException>(() => library.FindMatchingMethod("calls.Calls", "take", new Arguments("boolean"), null, new InvocationAutoboxClues(), null));
+            Assert.Throws<NoSuchMethodException>(() => library.FindMatchingMethod("calls.Calls", "take", Arguments("boolean"), null, new InvocationAutoboxClues(), null));
         }
 
         [Fact]
@@ -57,7 +67,7 @@ namespace RENSAREN.CLSJVM.Tests
             CodeAssetsLibrary library = java.NewLibrary();
             InvocationAutoboxClues clues = new InvocationAutoboxClues();
 
-            MethodData any = library.FindMatchingMethod("calls.Calls", "any", new Arguments("boolean"), null, clues, null);
+            MethodData any = library.FindMatchingMethod("calls.Calls", "any", Arguments("boolean"), null, clues, null);
 
             Assert.Equal("java.lang.Object", any.Parameters[0].TypeName);
             Assert.Equal("java.lang.Boolean", clues.FindAutoBoxClass(0));
@@ -68,7 +78,7 @@ namespace RENSAREN.CLSJVM.Tests
         {
             CodeAssetsLibrary library = java.NewLibrary();
 
-            MethodData format = library.FindMatchingMethod("java.lang.String", "format", new Arguments("java.lang.String"), null, new InvocationAutoboxClues(), null);
+            MethodData format = library.FindMatchingMethod("java.lang.String", "format", Arguments("java.lang.String"), null, new InvocationAutoboxClues(), null);
 
             Assert.Equal("(Ljava/lang/String;[Ljava/lang/Object;)Ljava/lang/String;", format.Descriptor);
         }
