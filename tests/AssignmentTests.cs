@@ -39,6 +39,11 @@ namespace RENSAREN.CLSJVM.Tests
             AssignmentResults finalToInterface = library.AssignToQuery(Type("shapes.Circle"), Type("java.lang.Runnable"));
             Assert.Equal(AssignmentKind.None, finalToInterface.Kind);
             Assert.False(finalToInterface.Valid);
+
+            library.RegisterClass(new ClassData("app.Square", MemberAccessModifiers.Public, superclass: new ClassKey("Shape", "shapes")));
+            library.RegisterClass(new ClassData("app.Cube", MemberAccessModifiers.Public, superclass: new ClassKey("Square", "app")));
+            Assert.Equal(AssignmentKind.ToSuperClass, Kind(library, "app.Cube", "app.Square"));
+            Assert.Equal(AssignmentKind.ToSuperClass, Kind(library, "app.Cube", "shapes.Shape"));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using RENSAREN.CLSJVM.RefResolution;
 using Xunit;
 
@@ -45,6 +46,13 @@ namespace RENSAREN.CLSJVM.Tests
             Assert.Equal(QueryResult.Success, add.Result);
             Assert.Equal("tools.Counter", add.Data.ReturnTypeName);
             Assert.Equal("reason", add.Data.Parameters[1].ParameterName);
+
+            FieldData gridAgain = library.FindField(new FieldCriteria(new ClassCriteria("shapes.Shape"), "grid")).Data;
+            Assert.Equal(grid.Data, gridAgain);
+            Assert.True(grid.Data.FunctionalEquals(gridAgain));
+            MethodData addAgain = library.FindMethod(new MethodCriteria(new ClassCriteria("tools.Counter"), "add", Parameters("long", "java.lang.String"))).Data;
+            Assert.True(add.Data.Equals(addAgain));
+            Assert.True(add.Data.FunctionalEquals(addAgain));
         }
 
         [Fact]
@@ -85,6 +93,11 @@ namespace RENSAREN.CLSJVM.Tests
             Assert.Equal(QueryResult.NotFound, library.FindField(new FieldCriteria(circle, "radius")).Result);
             Assert.Equal(QueryResult.NotFound, library.FindMethod(new MethodCriteria(circle, "scale", Parameters("java.lang.String"))).Result);
             Assert.Equal(QueryResult.NotFound, library.FindMethod(new MethodCriteria(circle, "rotate")).Result);
+
+            string corrupt = Path.Combine(java.Root, "corrupt.jar");
+            File.WriteAllText(corrupt, "no archive");
+            CodeAssetsLibrary withCorruptJar = java.NewLibrary(corrupt + Path.PathSeparator + java.Classpath);
+            Assert.Equal(QueryResult.NotFound, withCorruptJar.FindClass(new ClassCriteria("shapes.Square")).Result);
         }
     }
 }

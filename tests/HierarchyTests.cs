@@ -59,6 +59,8 @@ namespace RENSAREN.CLSJVM.Tests
             Assert.Equal(2, area.Count);
             Assert.Contains(area, method => method.HostClass.FullClassName == "shapes.Shape" && method.Modifiers.HasFlag(MemberAccessModifiers.Abstract));
             Assert.Single(library.GetClassMethods("app.Square", "Square"), method => method.IsConstructor);
+            List<MethodData> scale = library.GetClassMethods("shapes.Circle", "scale");
+            Assert.NotEqual(0, scale[0].CompareTo(scale[1]));
         }
 
         [Fact]

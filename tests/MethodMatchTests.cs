@@ -74,13 +74,14 @@ namespace RENSAREN.CLSJVM.Tests
         }
 
         [Fact]
-        public void VarargsCandidateWithMoreFixedParametersThanArgumentsIsNoMatch()
+        public void VarargsCallsNeedOnlyTheFixedArguments()
         {
             CodeAssetsLibrary library = java.NewLibrary();
 
             MethodData format = library.FindMatchingMethod("java.lang.String", "format", Arguments("java.lang.String"), null, new InvocationAutoboxClues(), null);
 
             Assert.Equal("(Ljava/lang/String;[Ljava/lang/Object;)Ljava/lang/String;", format.Descriptor);
+            Assert.Equal("all", library.FindMatchingMethod("calls.Calls", "all", Arguments(), null, new InvocationAutoboxClues(), null).MethodName);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace RENSAREN.CLSJVM.RefResolution
         {
           unchecked
           {
-            int h = base.GetHashCode();
+            int h = 17;
             h = (h * 31) + (FieldName != null ? FieldName.GetHashCode() : 0);
             h = (h * 31) + (HostClass != null ? HostClass.GetHashCode() : 0);
             h = (h * 31) + (Type != null ? Type.GetHashCode() : 0);
@@ -73,8 +73,7 @@ namespace RENSAREN.CLSJVM.RefResolution
 
             FieldData o = (FieldData) obj;
 
-            return base.Equals(o)
-                && string.Equals(FieldName, o.FieldName, StringComparison.Ordinal)
+            return string.Equals(FieldName, o.FieldName, StringComparison.Ordinal)
                 && Equals(HostClass, o.HostClass)
                 && Equals(Type, o.Type)
                 && AssetOrigin == o.AssetOrigin
@@ -89,8 +88,7 @@ namespace RENSAREN.CLSJVM.RefResolution
 
             FieldData o = (FieldData) obj;
 
-            return base.Equals(o)
-                && string.Equals(FieldName, o.FieldName, StringComparison.Ordinal)
+            return string.Equals(FieldName, o.FieldName, StringComparison.Ordinal)
                 && Equals(HostClass, o.HostClass)
                 && Equals(Type, o.Type)
                 && Modifiers == o.Modifiers;

@@ -65,7 +65,7 @@ namespace RENSAREN.CLSJVM.RefResolution
         {
           unchecked
           {
-            int h = base.GetHashCode();
+            int h = 17;
             h = (h * 31) + (MethodName != null ? MethodName.GetHashCode() : 0);
             h = (h * 31) + (HostClass != null ? HostClass.GetHashCode() : 0);
             h = (h * 31) + (ReturnType != null ? ReturnType.GetHashCode() : 0);
@@ -91,7 +91,6 @@ namespace RENSAREN.CLSJVM.RefResolution
 
             MethodData o = (MethodData) obj;
 
-            if (!base.Equals(o)) return false;
             if (!string.Equals(MethodName, o.MethodName, StringComparison.Ordinal)) return false;
             if (!Equals(HostClass, o.HostClass)) return false;
 
@@ -125,7 +124,6 @@ namespace RENSAREN.CLSJVM.RefResolution
 
             MethodData o = (MethodData)obj;
 
-            if (!base.Equals(o)) return false;
             if (!string.Equals(MethodName, o.MethodName, StringComparison.Ordinal)) return false;
             if (!Equals(HostClass, o.HostClass)) return false;
 
@@ -178,7 +176,9 @@ namespace RENSAREN.CLSJVM.RefResolution
 
             string varargsSuffix = IsVarArgs ? "..." : string.Empty;
 
-            return $"{hostClassStr}.{nameStr}{varargsSuffix}() : {returnStr} [{AssetOrigin}]";
+            string parametersStr = Parameters != null ? string.Join(", ", Parameters) : string.Empty;
+
+            return $"{hostClassStr}.{nameStr}{varargsSuffix}({parametersStr}) : {returnStr} [{AssetOrigin}]";
         }
         #endregion // Object Overrides
 

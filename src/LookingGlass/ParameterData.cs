@@ -34,7 +34,7 @@ namespace RENSAREN.CLSJVM.RefResolution
         {
           unchecked
           {
-            int h = base.GetHashCode();
+            int h = 17;
             h = (h * 31) + (ParameterName != null ? ParameterName.GetHashCode() : 0);
             h = (h * 31) + (Type != null ? Type.GetHashCode() : 0);
             h = (h * 31) + IsVarArgs.GetHashCode();
@@ -51,8 +51,7 @@ namespace RENSAREN.CLSJVM.RefResolution
 
             ParameterData o = (ParameterData) obj;
 
-            return base.Equals(o)
-                && string.Equals(ParameterName, o.ParameterName, StringComparison.Ordinal)
+            return string.Equals(ParameterName, o.ParameterName, StringComparison.Ordinal)
                 && Equals(Type, o.Type)
                 && IsVarArgs == o.IsVarArgs;
         }

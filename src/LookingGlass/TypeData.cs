@@ -47,6 +47,20 @@ namespace RENSAREN.CLSJVM.RefResolution
             return result;
         }
 
+        public override int GetHashCode()
+        {
+            return ToString().GetHashCode();
+        }
+
+        /// <summary>
+        /// Types are equal when their names and array dimensions are.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            TypeData other = obj as TypeData;
+            return other != null && string.Equals(ToString(), other.ToString(), StringComparison.Ordinal);
+        }
+
         #endregion // Object Overrides
 
         #region Properties

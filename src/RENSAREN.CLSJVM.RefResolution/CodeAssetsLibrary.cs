@@ -1192,6 +1192,17 @@ namespace RENSAREN.CLSJVM.RefResolution
         {
             bool retval = false;
 
+            foreach (var cdata in this.Classes.Values)
+            {
+                if (string.Equals(cdata.FullClassName, sourceName, StringComparison.Ordinal))
+                {
+                    retval = cdata.Superclass != null && !cdata.FullClassName.Equals(this.CeilingClassName) &&
+                        (string.Equals(cdata.Superclass.FullClassName, targetName, StringComparison.Ordinal) ||
+                         this.IsInSuperclassChain(cdata.Superclass.FullClassName, targetName));
+                    return retval;
+                }
+            }
+
             int maxDepth = 64;
             int iterations = 0;
             for (var current = this.ClassManager.LoadClass(sourceName, false);
@@ -1647,7 +1658,7 @@ namespace RENSAREN.CLSJVM.RefResolution
             fixedCount = clueArgs.Count - 1;
             varargArg.Dimensions = varargArg.Dimensions - 1;
             partialArgs = new LookingGlass.MethodDescriptor(partial + "V").GetParameters();
-            if (partialArgs.Count > 0 && partialArgs.Count >= fixedCount)
+            if (partialArgs.Count >= fixedCount)
             {
                 for (i = 0; i < fixedCount; i++)
                 {

@@ -232,7 +232,7 @@ namespace RENSAREN.CLSJVM.RefResolution
             }
             else
             {
-                data = new System.IO.FileStream(container + FileSystemItem.Separator + entryFilename, System.IO.FileMode.Open);
+                data = new System.IO.FileStream(container + FileSystemItem.Separator + entryFilename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 CurrentZipFile = null;
             }
             return data;
@@ -333,7 +333,7 @@ namespace RENSAREN.CLSJVM.RefResolution
                     }
                 }
             }
-            catch (JVMIOException ze)
+            catch (Exception ze) when (ze is IOException || ze is InvalidDataException || ze is UnauthorizedAccessException)
             {
                 Console.Error.WriteLine(ze.StackTrace);
             }

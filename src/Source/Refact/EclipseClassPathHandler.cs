@@ -24,7 +24,7 @@ namespace RENSAREN.CLSJVM.RefResolution
         {
             FileStream stream = null;
 
-            stream = new FileStream(filepath, FileMode.Open);
+            stream = new FileStream(filepath, FileMode.Open, FileAccess.Read);
             XmlSerializer serializer = new XmlSerializer(typeof(EclipseClassPathHandler));
             EclipseClassPathHandler response = (EclipseClassPathHandler)serializer.Deserialize(stream);
             stream.Close();

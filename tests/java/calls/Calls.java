@@ -18,4 +18,7 @@ public class Calls {
 
     public void log(String format, Object... args) {
     }
+
+    public void all(Object... values) {
+    }
 }
