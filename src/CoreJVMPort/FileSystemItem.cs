@@ -82,7 +82,7 @@ namespace RENSAREN.CLSJVM.RefResolution
             {
                 foreach (var filePath in System.IO.Directory.EnumerateFileSystemEntries(path))
                 {
-                    if (filter.Accept(ParentFile, filePath))
+                    if (filter.Accept(this, filePath))
                         list.Add(filePath);
                 }
                 results = list.ToArray();

@@ -1658,7 +1658,19 @@ namespace RENSAREN.CLSJVM.RefResolution
             fixedCount = clueArgs.Count - 1;
             varargArg.Dimensions = varargArg.Dimensions - 1;
             partialArgs = new LookingGlass.MethodDescriptor(partial + "V").GetParameters();
-            if (partialArgs.Count >= fixedCount)
+            bool trailingMatch = true;
+            for (i = fixedCount; i < partialArgs.Count && trailingMatch; i++)
+            {
+                // The trailing arguments fill the vararg array; one array passed whole is matched by its elements.
+                if (partialArgs.Count == clueArgs.Count && partialArgs[i].Dimensions == varargArg.Dimensions + 1)
+                {
+                    partialArgs[i].Dimensions = varargArg.Dimensions;
+                }
+                InvocationAutoboxClues trailingClue = new InvocationAutoboxClues();
+                trailingClue.AllocateArg();
+                trailingMatch = this.WildcardMatch(partialArgs[i], varargArg, false, trailingClue);
+            }
+            if (partialArgs.Count >= fixedCount && trailingMatch)
             {
                 for (i = 0; i < fixedCount; i++)
                 {
@@ -2176,6 +2188,12 @@ namespace RENSAREN.CLSJVM.RefResolution
                 {
                     var registeredParam = kvp.Value.Parameters[i].Type;
                     var searchedParam = criteria.Parameters[i].Type;
+
+                    if (registeredParam == null)
+                    {
+                        allCompatible = false;
+                        break;
+                    }
 
                     if (registeredParam.TypeName == searchedParam.TypeName &&
                         registeredParam.ArrayDimensions == searchedParam.ArrayDimensions)

@@ -58,7 +58,8 @@ namespace RENSAREN.CLSJVM.RefResolution
       string result = TypeName ?? "(null)";
       if (IsArray)
       {
-        result += new string('[', ArrayDimensions) + new string(']', ArrayDimensions);
+        for (int i = 0; i < ArrayDimensions; i++)
+          result += "[]";
       }
       if (IsPrimitive)
         result += " (primitive)";

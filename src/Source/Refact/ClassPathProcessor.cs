@@ -217,6 +217,7 @@ namespace RENSAREN.CLSJVM.RefResolution
             }
             Stream data = null;
 
+            Close();
             if (container.EndsWith(".jar", StringComparison.Ordinal) || container.EndsWith(".zip", StringComparison.Ordinal))
             {
                 var zipFile = new ZipArchive(new FileStream(container, FileMode.Open, FileAccess.Read, FileShare.Read), ZipArchiveMode.Read);

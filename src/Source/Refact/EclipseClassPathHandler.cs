@@ -26,8 +26,15 @@ namespace RENSAREN.CLSJVM.RefResolution
 
             stream = new FileStream(filepath, FileMode.Open, FileAccess.Read);
             XmlSerializer serializer = new XmlSerializer(typeof(EclipseClassPathHandler));
-            EclipseClassPathHandler response = (EclipseClassPathHandler)serializer.Deserialize(stream);
-            stream.Close();
+            EclipseClassPathHandler response = null;
+            try
+            {
+                response = (EclipseClassPathHandler)serializer.Deserialize(stream);
+            }
+            finally
+            {
+                stream.Close();
+            }
 
             return response;
         }
