@@ -3,7 +3,7 @@ using System;
 namespace RENSAREN.CLSJVM.RefResolution;
 
 /// <summary>
-/// Provides data for the <see cref="RENSAREN.CLSJVM.RefResolution.CodeAssetsLibrary.MessageEmitted"/> event.
+/// Provides data for the <see cref="RENSAREN.CLSJVM.RefResolution.CodeAssetsLibrary.CodeLibraryMessage"/> event.
 /// </summary>
 public class CodeAssetsLibraryMessageEventArgs : EventArgs
 {

@@ -3,8 +3,8 @@ using System;
 namespace RENSAREN.CLSJVM.RefResolution;
 
 /// <summary>
-/// Provides data for the <see cref="RENSAREN.CLSJVM.RefResolution.CodeAssetsLibrary.StateChanging"/> and
-/// <see cref="RENSAREN.CLSJVM.RefResolution.CodeAssetsLibrary.StateChanged"/> events.
+/// Provides data for the <see cref="RENSAREN.CLSJVM.RefResolution.CodeAssetsLibrary.LibraryStateChanged"/>
+/// event, raised before and after each change.
 /// </summary>
 public class LibraryStateChangeEventArgs(
     LibraryStateChangeEventType eventType,

@@ -246,7 +246,7 @@ namespace RENSAREN.CLSJVM.RefResolution
                     }
                     if (method.Vararg)
                     {
-                        flags = flags | MemberAccessModifiers.Transient;
+                        flags = flags | MemberAccessModifiers.VarArgs;
                     }
 
                     TypeData returnType = new TypeData(method.ReturnsType, method.ReturnsDimension > 0, method.ReturnsDimension);

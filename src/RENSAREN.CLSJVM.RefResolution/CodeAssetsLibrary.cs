@@ -253,7 +253,7 @@ namespace RENSAREN.CLSJVM.RefResolution
             ClassKey ckey = null;
             string[] namePieceArray = null;
             StringBuilder snipBuilder = new StringBuilder();
-            int specialCase = -1;
+            int classNameStart = -1;
 
             if (classData == null)
             {
@@ -272,14 +272,14 @@ namespace RENSAREN.CLSJVM.RefResolution
 
             if (classData.AnonymousClass || classData.InnerNamedClass)
             {
-                specialCase = namePieceArray.Length - 2;
+                classNameStart = namePieceArray.Length - 2;
             }
             else
             {
-                specialCase = namePieceArray.Length - 1;
+                classNameStart = namePieceArray.Length - 1;
             }
 
-            for (int i = 0; i < specialCase; i++)
+            for (int i = 0; i < classNameStart; i++)
             {
                 if (i > 0)
                 {
@@ -290,9 +290,9 @@ namespace RENSAREN.CLSJVM.RefResolution
             ckey.PackageName = snipBuilder.Length > 0 ? snipBuilder.ToString() : null;
             snipBuilder.Clear();
 
-            for (int i = specialCase; i < namePieceArray.Length; i++)
+            for (int i = classNameStart; i < namePieceArray.Length; i++)
             {
-                if (i > specialCase)
+                if (i > classNameStart)
                 {
                     snipBuilder.Append('.');
                 }
@@ -1545,11 +1545,11 @@ namespace RENSAREN.CLSJVM.RefResolution
         {
             var tcode = new System.Text.StringBuilder();
 
-            string tdescriptor = null;
-            int slash = descriptor.LastIndexOf("[", StringComparison.Ordinal);
+            string typeName = null;
+            int lastBracket = descriptor.LastIndexOf("[", StringComparison.Ordinal);
 
-            if (slash != -1)
-                tcode.Append(descriptor.Substring(slash + 1));
+            if (lastBracket != -1)
+                tcode.Append(descriptor.Substring(lastBracket + 1));
             else
                 tcode.Append(descriptor);
 
@@ -1558,17 +1558,17 @@ namespace RENSAREN.CLSJVM.RefResolution
 
             if (tcode.ToString().StartsWith("L", StringComparison.Ordinal))
             {
-                tdescriptor = tcode.ToString().Substring(1).Replace('/', '.');
+                typeName = tcode.ToString().Substring(1).Replace('/', '.');
             }
             else if (this.typecodes.ContainsKey(tcode.ToString()))
             {
-                tdescriptor = this.typecodes[tcode.ToString()];
+                typeName = this.typecodes[tcode.ToString()];
             }
             else
             {
-                tdescriptor = null;
+                typeName = null;
             }
-            return tdescriptor;
+            return typeName;
         }
 
         public virtual bool WildcardWrapHook(
@@ -1933,11 +1933,11 @@ namespace RENSAREN.CLSJVM.RefResolution
             LookingGlass.MethodDescriptor testDescriptor = null;
 
             List<MethodData> methodSubstrate = null;
-            List<object> legacyTable = new List<object>();
+            List<InvocationAutoboxClues> candidateClues = new List<InvocationAutoboxClues>();
             string methodHead = null;
 
             int numPromotionBasedMatches = 0;
-            int si = -1;
+            int selectedIndex = -1;
 
             string className = inClassName;
 
@@ -1969,7 +1969,7 @@ namespace RENSAREN.CLSJVM.RefResolution
                 testMethod = methodSubstrate[i];
                 testDescriptor = new LookingGlass.MethodDescriptor(testMethod.Descriptor);
                 testClue = new InvocationAutoboxClues();
-                legacyTable.Add(testClue);
+                candidateClues.Add(testClue);
                 if (testMethod.IsVarArgs)
                 {
                     matchDescriptor = this.DerivePotentialVarargFromPartial(methodHead, testDescriptor);
@@ -2005,14 +2005,14 @@ namespace RENSAREN.CLSJVM.RefResolution
                 {
                     testMethod = methodSubstrate[i];
                     testDescriptor = new LookingGlass.MethodDescriptor(testMethod.Descriptor);
-                    testClue = (InvocationAutoboxClues)legacyTable[i];
+                    testClue = candidateClues[i];
                     if (this.WildcardMatch(focusDescriptor, testDescriptor, false, testClue))
                     {
                         defaultMatch = testMethod;
                         numPromotionBasedMatches++;
                         if (!testClue.AutoBox)
                         {
-                            si = i;
+                            selectedIndex = i;
                             if (defaultMatch.AssetOrigin == AssetOrigin.Source)
                             {
                                 break;
@@ -2020,9 +2020,9 @@ namespace RENSAREN.CLSJVM.RefResolution
                         }
                         else
                         {
-                            if (si == -1 && !testMethod.IsVarArgs)
+                            if (selectedIndex == -1 && !testMethod.IsVarArgs)
                             {
-                                si = i;
+                                selectedIndex = i;
                             }
                         }
                     }
@@ -2034,10 +2034,10 @@ namespace RENSAREN.CLSJVM.RefResolution
                     numPromotionBasedMatches = 1;
                 }
 
-                if (si != -1)
+                if (selectedIndex != -1)
                 {
-                    defaultMatch = methodSubstrate[si];
-                    testClue = (InvocationAutoboxClues)legacyTable[si];
+                    defaultMatch = methodSubstrate[selectedIndex];
+                    testClue = candidateClues[selectedIndex];
                     clues.Absorb(testClue);
                     numPromotionBasedMatches = 1;
                 }

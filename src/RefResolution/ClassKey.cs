@@ -9,7 +9,7 @@ namespace RENSAREN.CLSJVM.RefResolution
   /// </summary>
   public class ClassKey
   {
-    #region Constores
+    #region Constructors
 
     public ClassKey()
     {
@@ -23,7 +23,7 @@ namespace RENSAREN.CLSJVM.RefResolution
       PackageName = packageName;
     }
 
-    #endregion // Constores
+    #endregion // Constructors
 
     #region System.Object Overrides
 

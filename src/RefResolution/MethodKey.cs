@@ -130,13 +130,13 @@ namespace RENSAREN.CLSJVM.RefResolution
     {
       get
       {
-        bool just = false;
+        bool lastIsVarArgs = false;
         if (Parameters != null && Parameters.Count > 0)
         {
           var lastParam = Parameters[Parameters.Count - 1];
-          just = lastParam != null && lastParam.IsVarArgs;
+          lastIsVarArgs = lastParam != null && lastParam.IsVarArgs;
         }
-        return just;
+        return lastIsVarArgs;
       }
     }
 
