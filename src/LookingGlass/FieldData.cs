@@ -151,7 +151,7 @@ namespace RENSAREN.CLSJVM.RefResolution
           {
             return Type != null
                    ? Type.Descriptor
-                   : LookingGlass.DescriptorGenerator.Decode((string)null);
+                   : LookingGlass.DescriptorGenerator.Decode(null);
           }
         }
 

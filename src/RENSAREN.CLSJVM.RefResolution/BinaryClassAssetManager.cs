@@ -72,7 +72,7 @@ namespace RENSAREN.CLSJVM.RefResolution
                 return null;
             }
 
-            while ((count = stream.Read(buffer, 0, 8192)) > 0)
+            while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
             {
                 byteStream.Write(buffer, 0, count);
             }

@@ -9,8 +9,8 @@ namespace RENSAREN.CLSJVM.RefResolution
     public class ClassPathProcessor
     {
 
-        private readonly List<object> jarFiles = new List<object>();
-        private readonly List<object> directories = new List<object>();
+        private readonly List<string> jarFiles = new List<string>();
+        private readonly List<string> directories = new List<string>();
 
         private readonly Dictionary<String, String> containers = new Dictionary<String, String>(); // hash table of class file locations
 
@@ -39,9 +39,7 @@ namespace RENSAREN.CLSJVM.RefResolution
         private void LoadSystemJars(String javaHome)
         {
             string lib_directory = javaHome + FileSystemItem.Separator + "lib";
-            string[] file_names = null;
             FileSystemItem dir = new FileSystemItem(lib_directory);
-            int k = 0;
             foreach (string extLibName in dir.List(new SysJarFilter()))
             {
                 FileInfo file = new FileInfo(extLibName);
@@ -179,7 +177,7 @@ namespace RENSAREN.CLSJVM.RefResolution
             k = 0;
             for (; k < directories.Count; k++)
             {
-                entry = (String)directories[k];
+                entry = directories[k];
                 if (IsFileContainedByDir(entryFilename, entry))
                 {
                     result = entry;
@@ -191,7 +189,7 @@ namespace RENSAREN.CLSJVM.RefResolution
                 k = 0;
                 for (; k < jarFiles.Count; k++)
                 {
-                    entry = (String)jarFiles[k];
+                    entry = jarFiles[k];
                     if (IsFileContainedByZip(entryFilename, entry))
                     {
                         result = entry;

@@ -481,7 +481,7 @@ namespace RENSAREN.CLSJVM.RefResolution
             ClassData cdata = null;
             QueryResult queryResult = QueryResult.NotFound;  
             
-            FindResults<ClassData> retval = new FindResults<ClassData>(null, this, QueryResult.NotFound); ;
+            FindResults<ClassData> retval = new FindResults<ClassData>(null, this, QueryResult.NotFound);
 
             if (criteria == null)
             {

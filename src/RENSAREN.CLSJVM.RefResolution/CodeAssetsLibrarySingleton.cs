@@ -1,12 +1,11 @@
 using System;
-using RENSAREN.CLSJVM.RefResolution;
 
 namespace RENSAREN.CLSJVM.RefResolution
 {
     // Singleton pattern using Template-based approach
     public static class CodeAssetsLibrarySingleton<T> where T : CodeAssetsLibrary
     {
-        private static CodeAssetsLibrary instance = null;
+        private static T instance = null;
 
         public static void ResetInstance()
         {
@@ -24,9 +23,9 @@ namespace RENSAREN.CLSJVM.RefResolution
           {
               if (CodeAssetsLibrarySingleton<T>.instance == null)
               {
-                  CodeAssetsLibrarySingleton<T>.instance = (Activator.CreateInstance(typeof(T), true)) as CodeAssetsLibrary;
+                  CodeAssetsLibrarySingleton<T>.instance = Activator.CreateInstance(typeof(T), true) as T;
               }
-              return CodeAssetsLibrarySingleton<T>.instance as T;
+              return CodeAssetsLibrarySingleton<T>.instance;
             }
         }
     }

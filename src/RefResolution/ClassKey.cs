@@ -202,7 +202,7 @@ namespace RENSAREN.CLSJVM.RefResolution
 
     private string className;
 
-    public static readonly ClassKey OBJECT = new ClassKey("Object", "java.lang");
+    public static readonly ClassKey OBJECT = new ClassKey(OBJECT_NAME, JAVA_LANG_PACKAGE);
     private const string OBJECT_NAME = "Object";
     private const string JAVA_LANG_PACKAGE = "java.lang";
     #endregion // Fields
