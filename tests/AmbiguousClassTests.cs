@@ -5,7 +5,7 @@ using Xunit;
 namespace RENSAREN.CLSJVM.Tests
 {
     /// <summary>
-    /// Job 4: a simple class name resolved across candidate packages.
+    /// A simple class name resolved across candidate packages.
     /// </summary>
     [Collection("Java")]
     public class AmbiguousClassTests(JavaFixture java)

@@ -5,7 +5,7 @@ using Xunit;
 namespace RENSAREN.CLSJVM.Tests
 {
     /// <summary>
-    /// Job 5: the assignment conversion from one type to another, grouped by the branch that decides it.
+    /// The assignment conversion from one type to another, grouped by the branch that decides it.
     /// </summary>
     [Collection("Java")]
     public class AssignmentTests(JavaFixture java)

@@ -6,7 +6,7 @@ using Xunit;
 namespace RENSAREN.CLSJVM.Tests
 {
     /// <summary>
-    /// Job 3: classes that were only compiled, in a folder or inside a jar.
+    /// Classes that were only compiled, in a folder or inside a jar.
     /// </summary>
     [Collection("Java")]
     public class CompiledAssetTests(JavaFixture java)

@@ -6,7 +6,7 @@ using Xunit;
 namespace RENSAREN.CLSJVM.Tests
 {
     /// <summary>
-    /// Job 1: configuring the library on a classpath.
+    /// Configuring the library on a classpath.
     /// </summary>
     [Collection("Java")]
     public class ConfigurationTests(JavaFixture java)

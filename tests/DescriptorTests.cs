@@ -5,7 +5,7 @@ using Xunit;
 namespace RENSAREN.CLSJVM.Tests
 {
     /// <summary>
-    /// Job 10: JVM descriptors of classes, fields, methods and types.
+    /// JVM descriptors of classes, fields, methods and types.
     /// </summary>
     [Collection("Java")]
     public class DescriptorTests(JavaFixture java)

@@ -5,7 +5,7 @@ using Xunit;
 namespace RENSAREN.CLSJVM.Tests
 {
     /// <summary>
-    /// Job 9: a classpath built from an Eclipse .classpath file.
+    /// A classpath built from an Eclipse .classpath file.
     /// </summary>
     [Collection("Java")]
     public class EclipseClassPathTests(JavaFixture java)

@@ -6,7 +6,7 @@ using Xunit;
 namespace RENSAREN.CLSJVM.Tests
 {
     /// <summary>
-    /// Job 6: a class's hierarchy, for registered and compiled classes.
+    /// A class's hierarchy, for registered and compiled classes.
     /// </summary>
     [Collection("Java")]
     public class HierarchyTests(JavaFixture java)

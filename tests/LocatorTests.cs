@@ -6,7 +6,7 @@ using Xunit;
 namespace RENSAREN.CLSJVM.Tests
 {
     /// <summary>
-    /// Job 8: short class names expanded to full ones on the classpath's folders and jars.
+    /// Short class names expanded to full ones on the classpath's folders and jars.
     /// </summary>
     [Collection("Java")]
     public class LocatorTests(JavaFixture java)

@@ -6,7 +6,7 @@ using Xunit;
 namespace RENSAREN.CLSJVM.Tests
 {
     /// <summary>
-    /// Job 7: the method a call with given argument types invokes.
+    /// The method a call with given argument types invokes.
     /// </summary>
     [Collection("Java")]
     public class MethodMatchTests(JavaFixture java)

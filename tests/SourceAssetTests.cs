@@ -6,7 +6,7 @@ using Xunit;
 namespace RENSAREN.CLSJVM.Tests
 {
     /// <summary>
-    /// Job 2: source assets a caller registers, and finding them.
+    /// Source assets a caller registers, and finding them.
     /// </summary>
     [Collection("Java")]
     public class SourceAssetTests(JavaFixture java)
