@@ -89,7 +89,7 @@ namespace RENSAREN.CLSJVM.RefResolution
                     {
                         builder.Append(FileSystemItem.PathSeparator);
                     }
-                    builder.Append(ConvToMSPath(entries[index].Path));
+                    builder.Append(ConvToPlatformPath(entries[index].Path));
                 }
                 if (builder.Length == 0)
                 {
@@ -104,7 +104,7 @@ namespace RENSAREN.CLSJVM.RefResolution
             get; set;
         }
 
-        private string ConvToMSPath(string input)
+        private string ConvToPlatformPath(string input)
         {
             string result = input;
             FileSystemItem fsi = null;
